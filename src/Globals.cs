@@ -30,6 +30,10 @@ namespace CitrixInstaller
 
         public static string LogsDirectory = @"C:\VELTEZA\";
 
+        public static string InternetCheckUrl = System.Configuration.ConfigurationManager.AppSettings["InternetCheckUrl"];
+
+        public static string VersionApiUrl = System.Configuration.ConfigurationManager.AppSettings["VersionApiUrl"];
+
         //Log an error to the log files
         public static void LogError(Exception ex, string errorSource = "")
         {
@@ -73,7 +77,7 @@ namespace CitrixInstaller
             {
                 using (var client = new System.Net.Http.HttpClient())
                 {
-                    using (var response = await client.GetAsync("http://www.google.com"))
+                    using (var response = await client.GetAsync(InternetCheckUrl))
                     {
                         return response.IsSuccessStatusCode;
                     }
@@ -97,7 +101,7 @@ namespace CitrixInstaller
                     cliient.DefaultRequestHeaders.Add("accept", "*/*");
                     cliient.DefaultRequestHeaders.Add("X-API-Key", "YOUR_API_KEY");
 
-                    var response = await cliient.GetAsync("https://versionapi.example/Citrix");
+                    var response = await cliient.GetAsync(VersionApiUrl);
                     if (response.IsSuccessStatusCode)
                     {
                         requiredVersion = await response.Content.ReadAsStringAsync();
