@@ -32,12 +32,12 @@ namespace CitrixInstaller.Tests
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(url);
             listener.Start();
+            byte[] data = Encoding.UTF8.GetBytes(body);
             Task.Run(() =>
             {
                 while (true)
                 {
                     HttpListenerResponse response = listener.GetContext().Response;
-                    byte[] data = Encoding.UTF8.GetBytes(body);
                     response.StatusCode = (int)status;
                     response.OutputStream.Write(data, 0, data.Length);
                     response.Close();
