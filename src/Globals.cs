@@ -96,12 +96,12 @@ namespace CitrixInstaller
             {
                 string requiredVersion = string.Empty;
 
-                using (System.Net.Http.HttpClient cliient = new System.Net.Http.HttpClient())
+                using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
                 {
-                    cliient.DefaultRequestHeaders.Add("accept", "*/*");
-                    cliient.DefaultRequestHeaders.Add("X-API-Key", "YOUR_API_KEY");
+                    client.DefaultRequestHeaders.Add("accept", "*/*");
+                    client.DefaultRequestHeaders.Add("X-API-Key", "YOUR_API_KEY");
 
-                    var response = await cliient.GetAsync(VersionApiUrl);
+                    var response = await client.GetAsync(VersionApiUrl);
                     if (response.IsSuccessStatusCode)
                     {
                         requiredVersion = await response.Content.ReadAsStringAsync();
